@@ -37,7 +37,6 @@ namespace Reporting.UpgradeInstructions
         /// <param name="report"></param>
         public override bool UpgradeReport(ValreNex.Business.Analytics.IReportManagementObject report)
         {
-            // This instruction always returns false, even after it deletes a folder.
             bool retVal = false;
 
             EEMFolderReport folderReport = report as EEMFolderReport;
@@ -45,6 +44,7 @@ namespace Reporting.UpgradeInstructions
             if (folderReport != null && !DoesFolderContainReports(folderReport) )
             {
                 DeleteFolder(folderReport);
+                retVal = true;
             }
 
             return retVal;

@@ -57,11 +57,11 @@ namespace Reporting.UpgradeInstructions
                         // change before saving.
                         savedReport.ReportState = newReportState;
                         SaveReport(savedReport);
+                        hasBeenUpgraded = true;
                     }
                 }
 
             }
-            // Stays false even when a report is converted and saved.
             return hasBeenUpgraded;
         }
 

@@ -36,9 +36,9 @@ namespace Reporting.UpgradeInstructions
                 parameters.Remove(COLORS_REPORT_PARAMETER);
                 reportToUpgrade.ReportState = parameters;
                 SaveReport(reportToUpgrade);
+                retVal = true;
             }
 
-            // This always returns false, even when the report was saved.
             return retVal;
         }
 

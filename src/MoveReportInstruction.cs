@@ -87,7 +87,7 @@ namespace Reporting.UpgradeInstructions
             {
                 // Boolean.Parse accepts only "True" or "False" in any case and throws on anything
                 // else.
-                deleteEmptyFolderOverride = Boolean.Parse(instructionElement.Attribute("DontDeleteEmptyFolder").Value);
+                deleteEmptyFolderOverride = !Boolean.Parse(instructionElement.Attribute("DontDeleteEmptyFolder").Value);
             }
             return deleteEmptyFolderOverride;
         }

@@ -95,12 +95,12 @@ namespace Reporting.UpgradeInstructions
 
             // Only the file name is kept, and it is placed under the install folder. For example,
             // "D:\old\rates\a.xml" becomes "<Location>\config\reports\billing
-            // report\ratelibrary\a.xml".
-            originPath = Path.GetFileName(originPath);
+            // report\ratelibrary\a.xml", with this machine's path separator.
+            originPath = Path.GetFileName(originPath.Replace('\\', Path.DirectorySeparatorChar));
             // FileInfo.FullName normalises the combined path but does not require the file to
             // exist.
             originPath = new FileInfo(Path.Combine(GetFolderFromProductVersion(),
-                FOLDER,
+                FOLDER.Replace('\\', Path.DirectorySeparatorChar),
                 originPath)).FullName;
 
             Hashtable reportStateCopy = (Hashtable)report.ReportState.Clone();

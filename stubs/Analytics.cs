@@ -47,7 +47,10 @@ namespace ValreNex.Business.Analytics
 
         public bool AreAllParametersDefined { get; set; } = true;
 
-        public string InvariantSubFolderName { get; set; }
+        /// <summary>
+        /// The invariant name of the folder the report is in, empty at the root
+        /// </summary>
+        public string InvariantSubFolderName { get; set; } = string.Empty;
 
         public long SubFolderId { get; set; }
 

@@ -50,41 +50,21 @@ namespace JaldeMex.Reporting.UsageExtension
 
 namespace JaldeMex.Reporting.MultiDeviceUsageExtension
 {
-    public class MultiDeviceUsageArgument
+    /// <summary>
+    /// The old multi device usage argument, with the same seven properties as the current one
+    /// </summary>
+    public class MultiDeviceUsageArgument : CurrentArgument
     {
-        public CurrentArgument.RollupPeriodTypes RollupType { get; set; }
-
-        public CurrentArgument.ComparisonIntervals ComparisonInterval { get; set; }
-
-        public DateRangeArgument.TimeZoneType SelectedTimeZone { get; set; }
-
-        public long CustomStartDateTicks { get; set; }
-
-        public long CustomEndDateTicks { get; set; }
-
-        public int CustomMonthBeginDay { get; set; }
-
-        public int CustomMonthEndDay { get; set; }
     }
 }
 
 namespace JaldeMex.Reporting.SingleDeviceUsageExtension
 {
-    public class SingleDeviceUsageArgument
+    /// <summary>
+    /// The old single device usage argument, with the same seven properties as the current multi device one
+    /// </summary>
+    public class SingleDeviceUsageArgument : CurrentArgument
     {
-        public CurrentArgument.RollupPeriodTypes RollupType { get; set; }
-
-        public CurrentArgument.ComparisonIntervals ComparisonInterval { get; set; }
-
-        public DateRangeArgument.TimeZoneType SelectedTimeZone { get; set; }
-
-        public long CustomStartDateTicks { get; set; }
-
-        public long CustomEndDateTicks { get; set; }
-
-        public int CustomMonthBeginDay { get; set; }
-
-        public int CustomMonthEndDay { get; set; }
     }
 }
 

@@ -39,10 +39,11 @@ namespace Reporting.UpgradeInstructions
 			if (itemsDeleted > 0)
 			{
 				// Delete empty library item folders (cascades up the folder structure if necessary)
-				DeleteEmptyLibraryItemFolders();
-				// Each pass removes only folders that are empty at that moment, so a second pass
-				// clears parents emptied by the first, two levels in all.
-				DeleteEmptyLibraryItemFolders();
+				// Each pass removes only folders that are empty at that moment, so passes repeat
+				// until one deletes none.
+				while (DeleteEmptyLibraryItemFolders() > 0)
+				{
+				}
 			}
 
 			return true;
@@ -91,12 +92,13 @@ namespace Reporting.UpgradeInstructions
 			}
 		}
 
-		private static void DeleteEmptyLibraryItemFolders()
+		private static int DeleteEmptyLibraryItemFolders()
 		{
 			using (var connection = new SqlConnection(Configurator.GetConnectionString("ApplicationModules")))
 			{
 				connection.Open();
 				SqlTransaction transaction = connection.BeginTransaction();
+				int foldersDeleted;
 				try
 				{
 					using (var deleteTagsCommand = new SqlCommand(@"DELETE t FROM Library.ItemTags t WHERE t.ItemId IN (
@@ -115,10 +117,11 @@ namespace Reporting.UpgradeInstructions
 	                        AND NOT EXISTS (SELECT 1 FROM Library.Items i2 WHERE i.ItemId = i2.ParentId)", connection, transaction))
 					{
 						deleteItemCommand.CommandType = System.Data.CommandType.Text;
-						deleteItemCommand.ExecuteNonQuery();
+						foldersDeleted = deleteItemCommand.ExecuteNonQuery();
 					}
 
 					transaction.Commit();
+					return foldersDeleted;
 				}
 				catch
 				{

@@ -54,7 +54,7 @@ namespace Reporting.UpgradeInstructions
                 // The folder name is normalized before lookup, matching how folders are
                 // identified.
                 EEMFolderReport folderToDelete = ReportFactoryUtilities.GetReportFolder(IdentifierNameNormalizer.Normalize(folderName));
-                new DeleteEmptyFolderInstruction().UpgradeReport(folderToDelete);
+                deleteEmptyFolderInstruction.UpgradeReport(folderToDelete);
             }
         }
 

@@ -49,7 +49,7 @@ namespace Reporting.UpgradeInstructions
 			return true;
 		}
 
-		private static int DeleteLibraryItem(long reportReportId)
+		private static int DeleteLibraryItem(long reportId)
 		{
 			using (var connection = new SqlConnection(Configurator.GetConnectionString("ApplicationModules")))
 			{
@@ -65,7 +65,7 @@ namespace Reporting.UpgradeInstructions
 							AND i.ContentHref = '/reporter/?reportId=' + @reportId)", connection, transaction))
 					{
 						deleteTagsCommand.CommandType = System.Data.CommandType.Text;
-						deleteTagsCommand.Parameters.AddWithValue("@reportId", reportReportId.ToString(CultureInfo.InvariantCulture));
+						deleteTagsCommand.Parameters.AddWithValue("@reportId", reportId.ToString(CultureInfo.InvariantCulture));
 						deleteTagsCommand.ExecuteNonQuery();
 					}
 
@@ -74,7 +74,7 @@ namespace Reporting.UpgradeInstructions
 							AND i.ContentHref = '/reporter/?reportId=' + @reportId", connection, transaction))
 					{
 						deleteItemCommand.CommandType = System.Data.CommandType.Text;
-						deleteItemCommand.Parameters.AddWithValue("@reportId", reportReportId.ToString(CultureInfo.InvariantCulture));
+						deleteItemCommand.Parameters.AddWithValue("@reportId", reportId.ToString(CultureInfo.InvariantCulture));
 						int itemsDeleted = deleteItemCommand.ExecuteNonQuery();
 						
 						// Commit happens only after both deletes succeed; any failure rolls both

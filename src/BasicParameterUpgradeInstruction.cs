@@ -57,14 +57,11 @@ namespace Reporting.UpgradeInstructions
         /// <returns>Whether the report was upgraded.</returns>
         private bool FillNewParametersInReportWithDefaultValues(EEMRSReport report)
         {
-            bool hasBeenUpgraded = false;
-
             List<RdlReportParameter> parameters = ReportUtilities.GetReportParameters(report);
 
             // The flag passed in is only ever set to true inside the loop, so a false start value
             // means true comes back only if at least one parameter was added.
-            hasBeenUpgraded = CopyParameterValues(report, hasBeenUpgraded, parameters);
-            return hasBeenUpgraded;
+            return CopyParameterValues(report, false, parameters);
         }
 
         [SuppressMessage("Microsoft.Globalization", "CA1303:Do not pass literals as localized parameters",

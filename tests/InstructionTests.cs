@@ -18,7 +18,7 @@ using OldMultiDeviceUsageArgument = JaldeMex.Reporting.MultiDeviceUsageExtension
 namespace Reporting.UpgradeInstructions.Tests
 {
     /// <summary>
-    /// One test a job: each instruction as the upgrade tool runs it, on the stubs' store.
+    /// One test per instruction: each as the upgrade tool runs it, on the stubs' store.
     /// </summary>
     public class InstructionTests
     {

@@ -15,7 +15,7 @@ using OldMultiDeviceUsageArgument = JaldeMex.Reporting.MultiDeviceUsageExtension
 namespace Reporting.UpgradeInstructions.Tests
 {
     /// <summary>
-    /// The rules, branches and error paths that the jobs rest on.
+    /// The rules, branches and error paths that the instructions rest on.
     /// </summary>
     public class RuleTests
     {

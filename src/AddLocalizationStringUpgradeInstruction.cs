@@ -35,7 +35,7 @@ namespace Reporting.UpgradeInstructions
         /// Renames a report object (ie report/folder/report pack). Adds a localization string when the report is being renamed.
         /// </summary>
         /// <param name="report"></param>
-        public override bool UpgradeReport(ValreNex.Business.Analytics.IReportManagementObject report)
+        public override bool UpgradeReport(IReportManagementObject report)
         {
             bool retVal = false;
 
@@ -49,7 +49,7 @@ namespace Reporting.UpgradeInstructions
                 {
                     // Anything that is not an EEMRSReport is cast to a folder; if it is neither,
                     // RenameFolder receives null and returns false.
-                    retVal = RenameFolder((report as EEMFolderReport), newReportName);
+                    retVal = RenameFolder(report as EEMFolderReport, newReportName);
                 }
                 else
                 {

@@ -35,7 +35,7 @@ namespace Reporting.UpgradeInstructions
         /// Deletes the specified report based on the upgrade instruction
         /// </summary>
         /// <param name="report"></param>
-        public override bool UpgradeReport(ValreNex.Business.Analytics.IReportManagementObject report)
+        public override bool UpgradeReport(IReportManagementObject report)
         {
             bool retVal = false;
 

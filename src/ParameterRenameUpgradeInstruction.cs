@@ -44,7 +44,7 @@ namespace Reporting.UpgradeInstructions
         /// Changes the specified report based on the upgrade instruction
         /// </summary>
         /// <param name="report"></param>
-        public override bool UpgradeReport(ValreNex.Business.Analytics.IReportManagementObject report)
+        public override bool UpgradeReport(IReportManagementObject report)
         {
             EEMRSReport reportToUpgrade = report as EEMRSReport;
             if (reportToUpgrade == null)

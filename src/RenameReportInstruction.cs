@@ -27,7 +27,7 @@ namespace Reporting.UpgradeInstructions
         /// Renames a report object (ie report/folder/report pack)
         /// </summary>
         /// <param name="report"></param>
-        public override bool UpgradeReport(ValreNex.Business.Analytics.IReportManagementObject report)
+        public override bool UpgradeReport(IReportManagementObject report)
         {
             // No template or upgradability check is made, so every EEMRSReport passed in is
             // renamed and saved. Other object types return false.
